@@ -104,6 +104,9 @@ namespace KFdPrivonixBD.Tests
             Assert.Throws<COMException>(() => client.BuscarFechaServidor());
         }
 
+        /// <summary>
+        /// An object[] passing through AS_GetRecords as it is, is the read test's case.
+        /// </summary>
         [Fact]
         public void ArgumentsAreShapedForTheContract()
         {
@@ -116,8 +119,6 @@ namespace KFdPrivonixBD.Tests
             Assert.Equal("", parameters);
             parameters = 5;
             Assert.Equal(new object[] { 5 }, (object[])client.AS_GetRecords("P", 0, out recsOut, 0, "", ref parameters, ref ownerData));
-            parameters = new object[] { 1, "b" };
-            Assert.Equal(new object[] { 1, "b" }, (object[])client.AS_GetRecords("P", 0, out recsOut, 0, "", ref parameters, ref ownerData));
 
             Assert.Equal(new object[] { "" }, (object[])client.AS_DataRequest("P", DBNull.Value));
             client.Generic(DBNull.Value, out dataOut);
