@@ -38,7 +38,7 @@ namespace KFdPrivonixBD.Tests
             {
                 throw new InvalidOperationException("AppServer did not start: " + line);
             }
-            // Keeps reading the line a call that the stand-in prints, so its output never fills.
+            // Drains the line that the stand-in prints for each call, so its output pipe never fills.
             process.StandardOutput.BaseStream.CopyToAsync(Stream.Null);
         }
 
