@@ -54,9 +54,10 @@ namespace KFdPrivonixBD
         }
 
         /// <summary>
-        /// On a communication failure or timeout this reconnects and retries once. An exception
-        /// from the retry is not converted here. A null result becomes DBNull.Value, which COM
-        /// interop passes as a null variant.
+        /// On a communication failure or timeout this reconnects, but does not send the delta
+        /// again, since the server may have applied it before the failure: the failure is reported
+        /// as a COMException with the inactivity message. A null result becomes DBNull.Value,
+        /// which COM interop passes as a null variant.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -74,31 +75,15 @@ namespace KFdPrivonixBD
                 }
             }
             catch (FaultException ex) { throw new COMException(ex.Message); }
-            catch (CommunicationException)
+            catch (CommunicationException ex)
             { 
                 InicializaServer();
-                object retorno2 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (retorno2 == null)
-                {
-                    return DBNull.Value;
-                }
-                else
-                {
-                    return retorno2;
-                }
+                throw new COMException((ex.GetType().FullName + Message));
             }
-            catch (TimeoutException) 
+            catch (TimeoutException ex) 
             { 
                 InicializaServer();
-                object retorno2 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (retorno2 == null)
-                {
-                    return DBNull.Value;
-                }
-                else
-                {
-                    return retorno2;
-                }
+                throw new COMException((ex.GetType().FullName + Message));
             }
             catch (Exception ex) { throw new COMException(ex.GetType().FullName + ex.Message); }
         }
@@ -541,9 +526,9 @@ namespace KFdPrivonixBD
         }
 
         /// <summary>
-        /// Communication failures and timeouts trigger one reconnect and one retry. Because of
-        /// that, the statement may reach the server twice if the first call was executed before the
-        /// failure.
+        /// Communication failures and timeouts trigger one reconnect, but the statement is not sent
+        /// again, since the server may have run it before the failure: the failure is reported as
+        /// a COMException with the inactivity message.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -559,25 +544,15 @@ namespace KFdPrivonixBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException)
+            catch (CommunicationException ex)
             {
-                // The input is cast again, because the local array from the try block is out of
-                // scope here.
                 InicializaServer();
-                object[] pDataINArr = (object[])pDataIN;
-                object[] pDataOUTArr;
-                int retorno = com.EjecutarSQL(pDataINArr, out pDataOUTArr, out pStError);
-                pDataOUT = pDataOUTArr;
-                return retorno;
+                throw new COMException((ex.GetType().FullName + "  " + Message));
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
                 InicializaServer();
-                object[] pDataINArr = (object[])pDataIN;
-                object[] pDataOUTArr;
-                int retorno = com.EjecutarSQL(pDataINArr, out pDataOUTArr, out pStError);
-                pDataOUT = pDataOUTArr;
-                return retorno;
+                throw new COMException((ex.GetType().FullName + "  " + Message));
             }
             catch (Exception ex)
             {
@@ -587,12 +562,16 @@ namespace KFdPrivonixBD
 
         /// <summary>
         /// Stores the endpoint values before opening the channel, so later reconnects use the same
-        /// server.
+        /// server. A channel from an earlier call is aborted first, since it is often faulted.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<ServiceReference.IKFdPrivonixWCF>(valueA, valueB).Channel;            
         }
 

@@ -148,7 +148,27 @@ namespace KFdPrivonixBD.Tests
         private const string Inactivity = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         [Fact]
-        public void EjecutarSQLReconnectsReplaysTheLoginAndRetries()
+        public void AS_GetRecordsReconnectsReplaysTheLoginAndRetries()
+        {
+            using (StandInServer server = new StandInServer())
+            {
+                KFdPrivonix client = KFdPrivonixTests.Connect(server, "ana");
+                server.Restart();
+
+                int recsOut;
+                object parameters = new object[] { "a" };
+                object ownerData = "";
+                Assert.Equal(new object[] { "a" }, (object[])client.AS_GetRecords("P", -1, out recsOut, 0, "", ref parameters, ref ownerData));
+                client.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// The server may have run a write before the failure, so it is reported, not sent again;
+        /// the session is rebuilt for the next call.
+        /// </summary>
+        [Fact]
+        public void WritesAreNotSentAgainAfterALostSession()
         {
             using (StandInServer server = new StandInServer())
             {
@@ -157,8 +177,15 @@ namespace KFdPrivonixBD.Tests
 
                 object dataOut;
                 string error;
+                COMException ex = Assert.Throws<COMException>(() => client.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
+                Assert.EndsWith(Inactivity, ex.Message);
                 Assert.Equal(1, client.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
-                Assert.Equal(new object[] { "SELECT 1" }, (object[])dataOut);
+
+                server.Restart();
+                int errorCount;
+                object ownerData = "";
+                ex = Assert.Throws<COMException>(() => client.AS_ApplyUpdates("P", new object[] { 1 }, -1, out errorCount, ref ownerData));
+                Assert.EndsWith(Inactivity, ex.Message);
                 client.Dispose();
             }
         }
