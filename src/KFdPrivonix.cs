@@ -31,7 +31,7 @@ namespace KFdPrivonixBD
         /// The endpoint values from the last Set_Appserver call. InicializaServer uses them to
         /// rebuild the channel after the session is lost.
         /// </summary>
-        private string g_valueA, g_valueB;
+        private string g_host, g_port;
         #region Propiedades de la Interface
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace KFdPrivonixBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -564,15 +564,15 @@ namespace KFdPrivonixBD
         /// Stores the endpoint values before opening the channel, so later reconnects use the same
         /// server. A channel from an earlier call is aborted first, since it is often faulted.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             if (com != null)
             {
                 ((IClientChannel)com).Abort();
             }
-            com = new ServiceWrapper<ServiceReference.IKFdPrivonixWCF>(valueA, valueB).Channel;            
+            com = new ServiceWrapper<ServiceReference.IKFdPrivonixWCF>(host, port).Channel;            
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)

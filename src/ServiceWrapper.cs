@@ -8,16 +8,16 @@ using System.ServiceModel.Description;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Joins the program to its application server: valueA is the server's host name and valueB
-    /// its TCP port. The contract needs a session, so the channel runs over NetTcpBinding.
+    /// Joins the program to its application server at net.tcp://host:port/. The contract needs a
+    /// session, so the channel runs over NetTcpBinding.
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
-            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), "net.tcp://" + valueA + ":" + valueB + "/");
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), "net.tcp://" + host + ":" + port + "/");
             KnownTypesOperationBehavior.Apply(factory.Endpoint.Contract);
             Channel = factory.CreateChannel();
         }
