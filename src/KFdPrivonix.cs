@@ -108,7 +108,7 @@ namespace KFdPrivonixBD
 
             object[] arrParams;
 
-            if (!(Params is DBNull) && Params is object[])
+            if (Params is object[])
             {
                 arrParams = (object[])Params;
             }
@@ -313,7 +313,7 @@ namespace KFdPrivonixBD
 
                 int retorno = com.ProgramLogin(pDataInArr, out pDataOutArr, out p_txtError);
 
-                p_data_out = (object)pDataOutArr;
+                p_data_out = pDataOutArr;
 
                 return retorno;
             }
@@ -325,13 +325,13 @@ namespace KFdPrivonixBD
             {
                 // Connection failures do not throw here. The method returns 0, p_data_out is the
                 // boxed 0 and the error text is in p_txtError. Callers must check p_txtError.
-                p_data_out = (object)0;
+                p_data_out = 0;
                 p_txtError = ex.Message;
                 return 0;
             }
             catch (TimeoutException ex)
             {
-                p_data_out = (object)0;
+                p_data_out = 0;
                 p_txtError = ex.Message;
                 return 0;
             }
@@ -363,7 +363,7 @@ namespace KFdPrivonixBD
 
                 int retorno = com.Generic(arrData, out pDataOUTArr);
 
-                pDataOUT = (object)pDataOUTArr;
+                pDataOUT = pDataOUTArr;
 
                 return retorno;
             }
@@ -476,8 +476,7 @@ namespace KFdPrivonixBD
             try
             {
                 object[] pDataINArr = (object[])pDataIN;
-                int retorno = com.GenerarRMT(pDataINArr);                
-                return retorno;
+                return com.GenerarRMT(pDataINArr);
             }
             catch (FaultException ex)
             {
